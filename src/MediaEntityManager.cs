@@ -7,7 +7,7 @@ namespace ElreTix
     {
         #region Properties
 
-        private Texture2D DefaultImage
+        protected Texture2D DefaultImage
         {
             // A missing DefaultMedia yields a fresh 2x2 black texture on each read.
             get { return DefaultMedia ? DefaultMedia : new Texture2D(2, 2).FillColor(Color.black); }
@@ -153,7 +153,7 @@ namespace ElreTix
 
             Renderer.enabled = false;
             CastEntity = null;
-            AssignMaterialTexture(Material, MaterialProperty, DefaultMedia);
+            AssignMaterialTexture(Material, MaterialProperty, DefaultImage);
         }
 
         public override bool CheckValidEntity(MediaEntity entity)

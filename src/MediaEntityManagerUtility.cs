@@ -118,11 +118,12 @@ namespace ElreTix
             foreach (var m in ActiveMediaManagers)
             {
                 // Every other manager is disabled, so only one renders at a time. With no match
-                // all are disabled, and ActiveManager keeps its old value.
+                // all are disabled, and ActiveManager and ActiveMedia keep their old values.
                 if (m == Manager)
                 {
                     m.EnableManager(entity);
                     ActiveManager = Manager;
+                    ActiveMedia = entity;
                 }
                 else m.DisableManager();
             }

@@ -61,7 +61,7 @@ namespace ElreTix
 
                     // Both directions last 0.8 seconds and no callback runs at the end.
                     ResetRoutine(ref IEHoveredRoutine, IEEasedAnimation(base.IsHovered, HoveredAlphaRef
-                    , new AnimatedCommand()
+                    , new[] { new AnimatedCommand()
                     {
                         ApplyAction = (v) =>
                         {
@@ -93,7 +93,7 @@ namespace ElreTix
                         Easing = Easing.ExpoEaseInOut
 
                     }
-                    ), base.IsHovered ? 0.8f : .8f, null);
+                    }, base.IsHovered ? 0.8f : .8f, null));
                 }
             }
         }
@@ -134,7 +134,7 @@ namespace ElreTix
                     }
 
                     ResetRoutine(ref IEActiveRoutine, IEEasedAnimation(base.IsActive, ActiveAlphaRef
-                    , new AnimatedCommand()
+                    , new[] { new AnimatedCommand()
                     {
                         ApplyAction = (v) =>
                         {
@@ -143,7 +143,7 @@ namespace ElreTix
                         Easing = Easing.QuintEaseInOut
 
                     }
-                    ), base.IsActive ? 1f : 0.5f, cached);
+                    }, base.IsActive ? 1f : 0.5f, cached));
                 }
             }
         }

@@ -54,7 +54,7 @@ namespace ElreTix
                     }
 
                     ResetRoutine(ref IEHoveredRoutine, IEEasedAnimation(base.IsHovered, HoveredAlphaRef
-                        , new AnimatedCommand()
+                        , new[] { new AnimatedCommand()
                         {
                             ApplyAction = (v) =>
                             {
@@ -62,7 +62,7 @@ namespace ElreTix
                             },
                             Easing = Easing.QuadEaseOut
                         }
-                    ), base.IsHovered ? 2.5f : .2f, cached);
+                    }, base.IsHovered ? 2.5f : .2f, cached));
                 }
             }
         }
@@ -109,7 +109,7 @@ namespace ElreTix
                         Ease = Easing.QuintEaseInOut;
                     }
                     ResetRoutine(ref IEActiveRoutine, IEEasedAnimation(base.IsActive, ActiveAlphaRef
-                        , new AnimatedCommand()
+                        , new[] { new AnimatedCommand()
                         {
                             ApplyAction = (v) =>
                             {
@@ -135,7 +135,7 @@ namespace ElreTix
                             },
                             Easing = Easing.Linear
                         }
-                    ), base.IsActive ? 1.5f : 0.5f, cached);
+                    }, base.IsActive ? 1.5f : 0.5f, cached));
                 }
             }
         }
