@@ -70,7 +70,8 @@ namespace UnityEngine
 
         public static void Run(float seconds)
         {
-            for (var i = 0; i < Math.Round(seconds / FrameTime); i++)
+            var frames = Math.Round(seconds / FrameTime);
+            for (var i = 0; i < frames; i++)
                 Step();
         }
 
