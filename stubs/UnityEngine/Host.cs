@@ -43,7 +43,7 @@ namespace UnityEngine
             Time.time = (float)clock;
             inFrame = true;
 
-            var behaviours = SceneObjects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<Behaviour>().ToList();
+            var behaviours = ActiveComponents().OfType<Behaviour>().ToList();
             foreach (var behaviour in behaviours)
                 if (!behaviour.started && Live(behaviour))
                 {
@@ -126,6 +126,11 @@ namespace UnityEngine
         }
         #endregion
 
+        internal static IEnumerable<Component> ActiveComponents()
+        {
+            return SceneObjects.Where(o => o.activeInHierarchy).SelectMany(o => o.components);
+        }
+
         #region Messages
 
         internal static void Activate(GameObject gameObject)
@@ -173,10 +178,7 @@ namespace UnityEngine
         internal static void Halt(Behaviour behaviour)
         {
             Disable(behaviour);
-
-            foreach (var routine in Routines.Where(r => r.Owner == behaviour))
-                routine.Stopped = true;
-            Routines.RemoveAll(r => r.Stopped);
+            StopRoutines(r => r.Owner == behaviour);
         }
 
         private static bool Live(Behaviour behaviour)
@@ -215,9 +217,17 @@ namespace UnityEngine
 
         internal static void StopCoroutine(MonoBehaviour owner, IEnumerator body)
         {
-            foreach (var routine in Routines.Where(r => r.Owner == owner && r.Body == body))
+            StopRoutines(r => r.Owner == owner && r.Body == body);
+        }
+
+        /// <summary>
+        /// A routine stopped while it runs is not advanced again.
+        /// </summary>
+        private static void StopRoutines(Predicate<Routine> match)
+        {
+            foreach (var routine in Routines.FindAll(match))
                 routine.Stopped = true;
-            Routines.RemoveAll(r => r.Stopped);
+            Routines.RemoveAll(match);
         }
 
         /// <summary>

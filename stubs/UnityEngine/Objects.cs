@@ -66,12 +66,10 @@ namespace UnityEngine
             {
                 foreach (var child in gameObject.transform.children.ToArray())
                     Destroy(child.gameObject);
+
+                Host.Deactivate(gameObject);
                 foreach (var component in gameObject.components)
-                {
-                    if (component is Behaviour behaviour)
-                        Host.Halt(behaviour);
                     component.destroyed = true;
-                }
 
                 gameObject.transform.SetParent(null);
                 Host.SceneObjects.Remove(gameObject);
@@ -88,7 +86,7 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            return Host.SceneObjects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<T>().FirstOrDefault();
+            return Host.ActiveComponents().OfType<T>().FirstOrDefault();
         }
 
         private static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> clones)
