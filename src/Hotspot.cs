@@ -190,7 +190,8 @@ namespace ElreTix
 
         private void Update()
         {
-            if (Input.GetKeyDown(KeyCode.Space))
+            // Only a hotspot that holds data toggles, so the empty ones in the pools stay hidden.
+            if (RawData != null && Input.GetKeyDown(KeyCode.Space))
             {
                 SetActive(!IsActive);
             }

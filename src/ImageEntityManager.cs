@@ -10,6 +10,8 @@ namespace ElreTix
         public override void EnableManager(MediaEntity entity)
         {
             base.EnableManager(entity);
+            // The base ignores an entity of another type, or a call before Initialise.
+            if (CastEntity != entity) return;
 
             // This runs after the base enable, because CastEntity is read here.
             AssignMaterialTexture(Material, MaterialProperty, CastEntity.Image);

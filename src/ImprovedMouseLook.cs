@@ -45,7 +45,7 @@ namespace ElreTix
             sensitivity *= Sensitivity;
 
             // Set up for .Enabled
-            enabled = EnableInBuild;
+            enabled = Application.isEditor ? EnableInEditor : EnableInBuild;
 
             // Cursor setup for locking the mouse
             Cursor.lockState = LockMode;

@@ -88,12 +88,10 @@ namespace ElreTix
         // Return an element to the pool
         public void Return(T element)
         {
-            // If pushing the same object twice in a row it will only be stored on the stack once.
-            if (Stack.Count > 0 && object.ReferenceEquals(Stack.Peek(), element))
+            // An object already on the stack is stored there only once.
+            if (Stack.Contains(element))
                 return;
 
-            // Only the top of the stack is compared, so returning A, then B, then A stores A
-            // twice.
             Stack.Push(element);
         }
     }

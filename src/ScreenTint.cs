@@ -39,7 +39,8 @@ namespace ElreTix
         {
             // Captured so OnDisable can put it back, because changes made to the material during
             // play would otherwise remain.
-            DefaultColor = Material.GetColor("_Tint");
+            if (Material)
+                DefaultColor = Material.GetColor("_Tint");
         }
 
         private void OnDisable()

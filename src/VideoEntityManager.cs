@@ -11,6 +11,8 @@ namespace ElreTix
         public override void EnableManager(MediaEntity entity)
         {
             base.EnableManager(entity);
+            // The base ignores an entity of another type, or a call before Initialise.
+            if (CastEntity != entity) return;
 
             // Falls back to the bare file name when neither the given path nor StreamingAssets
             // holds the file.

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -116,6 +118,19 @@ namespace ElreTix.Tests
             Host.PressKey(KeyCode.Space);
             Host.Run(1.6f);
             Assert.Equal(new[] { 0.75f, 0.75f, 1f }, new[] { Ring(hotspots[0]), Ring(hotspots[1]), Scale(hotspots[2]) });
+
+            // Hidden again, each link hotspot is stored in its pool once.
+            Host.PressKey(KeyCode.Space);
+            Host.Run(1);
+            var pools = ExampleScene.Get<Dictionary<Type, ObjectPool>>(Singleton<ObjectPoolUtility<Hotspot>>.Instance, "ObjectPools");
+            Assert.Equal(2, ((ObjectPool<SimpleHotspot>)pools[typeof(SimpleHotspot)]).CountInactive);
+
+            // In the garden, Space hides its one hotspot and leaves the pooled one hidden.
+            Utility.TransitionToMedia(Linked(Utility.ActiveMedia, 0));
+            Host.Run(1.6f);
+            Host.PressKey(KeyCode.Space);
+            Host.Run(1);
+            Assert.All(Singleton<ObjectPoolUtility<Hotspot>>.Instance.GetComponentsInChildren<SimpleHotspot>(), hotspot => Assert.Equal(0, Ring(hotspot)));
         }
     }
 }

@@ -55,7 +55,11 @@ namespace ElreTix.Tests
             File.WriteAllText(streamed, "");
 
             ExampleScene.Open(tour, "Lobby", ExampleFolder);
+            // Each manager ignores an entity of the other type.
+            Singleton<SphericalImageEntityManager>.Instance.EnableManager(Utility.ActiveMedia);
+            Singleton<SphericalVideoEntityManager>.Instance.EnableManager(Linked(Utility.ActiveMedia, 0));
 
+            Assert.DoesNotContain("hall.png", Log);
             Assert.Contains(streamed + "\n", Log);
             Assert.True(ManagerRenderer<SphericalVideoEntityManager>().enabled);
             Assert.False(ManagerRenderer<SphericalImageEntityManager>().enabled);
@@ -129,6 +133,17 @@ namespace ElreTix.Tests
             Host.Run(1);
             var forward = scene.MouseLook.transform.localRotation * Vector3.forward;
             Assert.True(System.Math.Abs(forward.y) > 0.999f, "forward " + forward.y + ", " + forward.z);
+        }
+
+        [Fact]
+        public void InTheEditorTheMouseTurnsACameraWithTheDefaultSettings()
+        {
+            Application.isEditor = true;
+            var camera = new GameObject("Camera").AddComponent<ImprovedMouseLook>();
+
+            Host.MoveMouse(30, 0);
+            Host.Run(1);
+            Assert.InRange(camera.transform.localRotation.eulerAngles.y, 29.5f, 30.5f);
         }
 
         [Fact]

@@ -88,6 +88,7 @@ namespace UnityEngine
             Resources.Assets.Clear();
             Shader.Globals.Clear();
             Input.Clear();
+            Application.isEditor = false;
             frameCount = 0;
             clock = 0;
             Time.time = 0;

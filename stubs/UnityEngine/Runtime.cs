@@ -11,6 +11,11 @@ namespace UnityEngine
         /// The folder that the host sets.
         /// </summary>
         public static string streamingAssetsPath { get; set; } = "StreamingAssets";
+
+        /// <summary>
+        /// Whether the host plays in the editor; a build unless the host sets it.
+        /// </summary>
+        public static bool isEditor { get; set; }
     }
 
     public static class Debug
