@@ -71,7 +71,7 @@ namespace ElreTix
             // Initialise our arrays at first use
             if (ObjectPools.Count == 0) Initialise();
 
-            ObjectPool<Y> pool = GetCastModuleContentPool<Y>();
+            ObjectPool<Y> pool = GetCastPool<Y>();
 
             // The object being grabbed will have its ReturnToPool action subscribed to the pools Return method.
 
@@ -107,7 +107,7 @@ namespace ElreTix
         }
 
         // Helpers for the extended class type
-        private ObjectPool<Y> GetCastModuleContentPool<Y>() where Y : T
+        private ObjectPool<Y> GetCastPool<Y>() where Y : T
         {
             // Required to match the type key in the dictionary
             var type = typeof(Y);

@@ -124,13 +124,13 @@ namespace ElreTix
                     if (mappedData is HotspotLinkData)
                     {  
                         var typedHotspot = (HotspotLinkData) mappedData;
-                        var targetMedia = GetEntitiyFromUID(typedHotspot.TargetUID);
+                        var targetMedia = GetEntityFromUID(typedHotspot.TargetUID);
                         
                         if (targetMedia != null)
                              typedHotspot.TargetEntity = targetMedia;
                     }
 
-                    var parentMedia = GetEntitiyFromUID(mappedData.ParentUID);
+                    var parentMedia = GetEntityFromUID(mappedData.ParentUID);
                     if (parentMedia != null)
                     {
                         mappedData.ParentEntity = parentMedia;
@@ -146,7 +146,7 @@ namespace ElreTix
                 if(nodeData is MediaNodeData)
                 {
                     var typedEntity = (MediaNodeData) nodeData;
-                    var targetEntity = GetEntitiyFromUID(typedEntity.UID);
+                    var targetEntity = GetEntityFromUID(typedEntity.UID);
 
                     targetEntity.MappedData = typedEntity.MappedData;
                 }
@@ -157,7 +157,7 @@ namespace ElreTix
         /// Linear search. With duplicate UIDs the earliest loaded entity is returned, and null is
         /// returned when there is no match.
         /// </summary>
-        private MediaEntity GetEntitiyFromUID(int UID)
+        private MediaEntity GetEntityFromUID(int UID)
         {
             foreach (var entity in AllMedia)
                 if (entity.UID == UID)
