@@ -119,7 +119,7 @@ namespace ElreTix
         }
         #endregion
 
-    public class Ref<T>
+        public class Ref<T>
         {
             public Ref(T value)
             {
