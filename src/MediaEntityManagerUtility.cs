@@ -143,8 +143,7 @@ namespace ElreTix
             var assembly = typeof(T).Assembly;
             // Only concrete subclasses in the same assembly as T are returned; types in other
             // assemblies are missed.
-            Type[] types = assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(T))).Where(t => !t.IsAbstract).ToArray();
-            return types;
+            return assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(T))).Where(t => !t.IsAbstract).ToArray();
         }
     }
 }

@@ -100,8 +100,7 @@ namespace ElreTix
                 go.transform.SetParent(Singleton<ObjectPoolUtility<T>>.Instance.transform);
 
                 // Null if the cloned GameObject has no Y component.
-                Y instance = go.GetComponent<Y>();
-                return instance;
+                return go.GetComponent<Y>();
             }
             return default(Y);
         }
@@ -115,8 +114,7 @@ namespace ElreTix
             // Verify the dictionary contains an ObjectPool with our type key
             if (ObjectPools.ContainsKey(type))
             {
-                ObjectPool<Y> resultingPool = ObjectPools[type] as ObjectPool<Y>;
-                return resultingPool;
+                return ObjectPools[type] as ObjectPool<Y>;
             }
             return null;
         }
@@ -124,8 +122,7 @@ namespace ElreTix
         {
             var assembly = typeof(Y).Assembly;
             // IsSubclassOf excludes Y itself and only searches Y's own assembly.
-            Type[] types = assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Y))).ToArray();
-            return types;
+            return assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Y))).ToArray();
         }
 
         // Initialise the IPooledObjects on the instance by finding the fields that hold subclasses of the pooled type
@@ -145,7 +142,7 @@ namespace ElreTix
                 // path, so a class Foo loads "Foo".
                 if (PooledObjectTemplates.Find(o => o.GetType() == PooledTypes[i]) == null)
                 {
-                    string newObjectName = PooledTypes[i].Name.ToString();
+                    string newObjectName = PooledTypes[i].Name;
                     var newPooledObject = (GameObject)Resources.Load(newObjectName);
                     if (newPooledObject != null)
                     {

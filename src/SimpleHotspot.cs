@@ -147,7 +147,7 @@ namespace ElreTix
             InstanceImage(HotspotImage);
             // The collider starts at zero scale, so a hotspot that is not yet active cannot be
             // hovered.
-            SetRectScale(ColliderTransform, Vector2.one * 0);
+            SetRectScale(ColliderTransform, Vector2.zero);
         }
 
         protected void TriggerHotspot()

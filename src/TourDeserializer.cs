@@ -184,7 +184,7 @@ namespace ElreTix
                     return;
                 }
 
-                if (MediaLoadRoot != string.Empty && MediaLoadRoot != string.Empty)
+                if (MediaLoadRoot != string.Empty)
                 {
                     var endFilename = Path.GetFileName(imageEntity.MediaPath);
                     var newPath = Path.Combine(MediaLoadRoot, endFilename);
